@@ -38,6 +38,22 @@ public class PruebasDeInyeccion
         Assert.NotSame(v_servicio, v_ambito2.ServiceProvider.GetRequiredService<IServicioDePeticionesWeb>());
     }
 
+    [Fact]
+    public void UsaClienteHttpRegistraClientesConNombreConYSinAccionDeCliente()
+    {
+        ProveedorDeOpcionesDeInyeccion v_opciones = new ProveedorDeOpcionesDeInyeccion();
+        v_opciones.Redes().UsaClienteHttp("uno", c => c.BaseAddress = new Uri("http://127.0.0.1:1/uno/"));
+        v_opciones.Redes().UsaClienteHttp("dos", null, b => b.ConfigureHttpClient(c => c.BaseAddress = new Uri("http://127.0.0.1:1/dos/")));
+
+        ServiceCollection v_servicios = new ServiceCollection();
+        v_servicios.ConfiguraRedes(v_opciones);
+
+        using ServiceProvider v_proveedor = v_servicios.BuildServiceProvider();
+        IHttpClientFactory v_fabrica = v_proveedor.GetRequiredService<IHttpClientFactory>();
+        Assert.Equal(new Uri("http://127.0.0.1:1/uno/"), v_fabrica.CreateClient("uno").BaseAddress);
+        Assert.Equal(new Uri("http://127.0.0.1:1/dos/"), v_fabrica.CreateClient("dos").BaseAddress);
+    }
+
     #endregion
 
     #region CORS

@@ -213,5 +213,26 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
 
     #endregion
 
+    #region Cliente HTTP
+
+    /// <summary>
+    ///  Usa un cliente HTTP con el nombre indicado.
+    /// </summary>
+    /// <param name="p_nombre">
+    ///  Nombre del cliente HTTP.
+    /// </param>
+    /// <param name="p_cliente">
+    ///  Acción de configuración del cliente HTTP.
+    /// </param>
+    /// <param name="p_builder">
+    ///  Opciones de creación del objeto cliente HTTP.
+    /// </param>
+    public void UsaClienteHttp(string p_nombre, Action<HttpClient>? p_cliente = null, Action<IHttpClientBuilder>? p_builder = null)
+    {
+        configuraciones.Add(new ConfiguracionClienteHttp(p_nombre, p_cliente, p_builder));
+    }
+
+    #endregion
+
     #endregion
 }
