@@ -32,8 +32,9 @@ public class PruebasDePeticionesWeb: IAsyncLifetime
     #region Atributos
 
     /// <summary>
-    ///  Servidor que devuelve en /json el cuerpo recibido, en /no un 404 y en /eco el tipo del
-    ///  cuerpo, las cabeceras X-Prueba y Content-Language y el cuerpo, separados por |.
+    ///  Servidor que devuelve en /json el cuerpo recibido, en /tipo el tipo del cuerpo como JSON, en
+    ///  /no un 404 y en /eco el tipo del cuerpo, las cabeceras X-Prueba y Content-Language y el
+    ///  cuerpo, separados por |.
     /// </summary>
     private WebApplication servidor = null!;
 
@@ -57,7 +58,7 @@ public class PruebasDePeticionesWeb: IAsyncLifetime
             }
 
             string v_cuerpo = await new StreamReader(c.Request.Body).ReadToEndAsync();
-            await c.Response.WriteAsync(c.Request.Path == "/json" ? v_cuerpo :
+            await c.Response.WriteAsync(c.Request.Path == "/json" ? v_cuerpo : c.Request.Path == "/tipo" ? JsonSerializer.Serialize(c.Request.ContentType) :
                 $"{c.Request.ContentType}|{c.Request.Headers["X-Prueba"]}|{c.Request.Headers.ContentLanguage}|{v_cuerpo}");
         }));
 
@@ -90,8 +91,8 @@ public class PruebasDePeticionesWeb: IAsyncLifetime
         Assert.Equal("text/plain; charset=utf-8|||hola", await servicio.EnviaAsync(HttpMethod.Put, Uri("/eco"), "hola"));
         Assert.Equal("|||bytes", servicio.Envia(HttpMethod.Post, Uri("/eco"), Encoding.UTF8.GetBytes("bytes")));
         Assert.Equal("|||bytes", await servicio.EnviaAsync(HttpMethod.Post, Uri("/eco"), Encoding.UTF8.GetBytes("bytes")));
-        Assert.Equal("text/plain; charset=utf-8|||{\"nombre\":\"uno\",\"valor\":1}", servicio.Envia(HttpMethod.Post, Uri("/eco"), (object)new Dato("uno", 1)));
-        Assert.Equal("text/plain; charset=utf-8|||{\"nombre\":\"uno\",\"valor\":1}", await servicio.EnviaAsync(HttpMethod.Post, Uri("/eco"), (object)new Dato("uno", 1)));
+        Assert.Equal("application/json; charset=utf-8|||{\"nombre\":\"uno\",\"valor\":1}", servicio.Envia(HttpMethod.Post, Uri("/eco"), (object)new Dato("uno", 1)));
+        Assert.Equal("application/json; charset=utf-8|||{\"nombre\":\"uno\",\"valor\":1}", await servicio.EnviaAsync(HttpMethod.Post, Uri("/eco"), (object)new Dato("uno", 1)));
         Assert.Equal("|||", servicio.Envia(HttpMethod.Get, Uri("/eco"), (string)null!));
         Assert.Equal("|||", await servicio.EnviaAsync(HttpMethod.Get, Uri("/eco"), (byte[])null!));
     }
@@ -104,6 +105,9 @@ public class PruebasDePeticionesWeb: IAsyncLifetime
         Assert.Equal(v_dato, servicio.Envia<Dato>(HttpMethod.Post, Uri("/json"), Encoding.UTF8.GetBytes("{\"nombre\":\"dos\",\"valor\":2}")));
         Assert.Equal(v_dato, await servicio.EnviaAsync<Dato>(HttpMethod.Post, Uri("/json"), "{\"nombre\":\"dos\",\"valor\":2}"));
         Assert.Null(await servicio.EnviaAsync<Dato>(HttpMethod.Post, Uri("/json"), "null"));
+        // Un objeto sale como JSON también cuando se lee la respuesta como tipo.
+        Assert.Equal("application/json; charset=utf-8", servicio.Envia<string>(HttpMethod.Post, Uri("/tipo"), (object)v_dato));
+        Assert.Equal("application/json; charset=utf-8", await servicio.EnviaAsync<string>(HttpMethod.Post, Uri("/tipo"), (object)v_dato));
         await Assert.ThrowsAsync<JsonException>(() => servicio.EnviaAsync<Dato>(HttpMethod.Get, Uri("/json"), (string)null!));
     }
 

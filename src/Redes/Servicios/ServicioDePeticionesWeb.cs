@@ -181,11 +181,10 @@ public class ServicioDePeticionesWeb: IServicioDePeticionesWeb
     public string Envia(HttpMethod p_metodo, string p_uri, object p_cuerpo, IDictionary<string, string>? p_cabecera = null, 
         System.Security.Cryptography.X509Certificates.X509Certificate2? p_certificado = null)
     {
-        // Serialising with the runtime type writes the members of the concrete type. The result is
-        // a string, so the body goes out through the string overload as text/plain unless the
-        // header dictionary sets Content-Type.
-        return Envia(p_metodo, p_uri, p_cuerpo == null ? null : JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones), p_cabecera,
-            p_certificado);
+        // Serialising with the runtime type writes the members of the concrete type. The body goes
+        // out as UTF-8 marked application/json; a header dictionary replaces that media type.
+        return Envia(p_metodo, p_uri, p_cuerpo == null ? null : new StringContent(JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones),
+            Encoding.UTF8, Application.Json), p_cabecera, p_certificado);
     }
 
     /// <summary>
@@ -215,9 +214,8 @@ public class ServicioDePeticionesWeb: IServicioDePeticionesWeb
     public R? Envia<R>(HttpMethod p_metodo, string p_uri, object p_cuerpo, IDictionary<string, string>? p_cabecera = null, 
         System.Security.Cryptography.X509Certificates.X509Certificate2? p_certificado = null)
     {
-        // A null body picks the string overload with null, so the request is sent without content.
-        return Envia<R>(p_metodo, p_uri, p_cuerpo == null ? null : JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones),
-            p_cabecera, p_certificado);
+        // The object overload writes the body as JSON; a null body is sent without content.
+        return JsonSerializer.Deserialize<R>(Envia(p_metodo, p_uri, p_cuerpo, p_cabecera, p_certificado), opciones);
     }
 
     #endregion
@@ -362,8 +360,8 @@ public class ServicioDePeticionesWeb: IServicioDePeticionesWeb
     public async Task<string> EnviaAsync(HttpMethod p_metodo, string p_uri, object p_cuerpo, IDictionary<string, string>? p_cabecera = null, 
         System.Security.Cryptography.X509Certificates.X509Certificate2? p_certificado = null)
     {
-        return await EnviaAsync(p_metodo, p_uri, p_cuerpo == null ? null : JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones), 
-            p_cabecera, p_certificado);
+        return await EnviaAsync(p_metodo, p_uri, p_cuerpo == null ? null : new StringContent(JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones), 
+            Encoding.UTF8, Application.Json), p_cabecera, p_certificado);
     }
 
     /// <summary>
@@ -393,8 +391,7 @@ public class ServicioDePeticionesWeb: IServicioDePeticionesWeb
     public async Task<R?> EnviaAsync<R>(HttpMethod p_metodo, string p_uri, object p_cuerpo, IDictionary<string, string>? p_cabecera = null, 
         System.Security.Cryptography.X509Certificates.X509Certificate2? p_certificado = null)
     {
-        return await EnviaAsync<R>(p_metodo, p_uri, p_cuerpo == null ? null : JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones), 
-            p_cabecera, p_certificado);
+        return JsonSerializer.Deserialize<R>(await EnviaAsync(p_metodo, p_uri, p_cuerpo, p_cabecera, p_certificado), opciones);
     }
 
     #endregion
@@ -576,7 +573,7 @@ public class ServicioDePeticionesWeb: IServicioDePeticionesWeb
             {
                 if (p_cuerpo != null)
                 {
-                    // Clearing the content headers drops StringContent's text/plain media type, so
+                    // Clearing the content headers drops StringContent's media type, so
                     // Content-Type must come from the dictionary.
                     v_peticion.Content.Headers.Clear();
                 }
