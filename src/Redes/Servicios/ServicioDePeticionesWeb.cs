@@ -182,7 +182,8 @@ public class ServicioDePeticionesWeb: IServicioDePeticionesWeb
         System.Security.Cryptography.X509Certificates.X509Certificate2? p_certificado = null)
     {
         // Serialising with the runtime type writes the members of the concrete type. The body goes
-        // out as UTF-8 marked application/json; a header dictionary replaces that media type.
+        // out as UTF-8 marked application/json; any header dictionary clears that media type, and
+        // only its own Content-Type, if it has one, takes its place.
         return Envia(p_metodo, p_uri, p_cuerpo == null ? null : new StringContent(JsonSerializer.Serialize(p_cuerpo, p_cuerpo.GetType(), opciones),
             Encoding.UTF8, Application.Json), p_cabecera, p_certificado);
     }
