@@ -137,7 +137,7 @@ public class OpcionesDeInyeccionDeCors: IOpcionesDeInyeccion, IOpcionesConfigura
 
     #endregion
 
-    #region IConfiguracionDeInyeccionConfiguracion
+    #region IOpcionesConfigurablesUnicas
 
     /// <summary>
     ///  Configuración actual.
@@ -153,7 +153,7 @@ public class OpcionesDeInyeccionDeCors: IOpcionesDeInyeccion, IOpcionesConfigura
 
     #endregion
 
-    #region Propiedades
+    #region Métodos
 
     /// <summary>
     ///  Aplica la configuración actual a los servicios indicados.

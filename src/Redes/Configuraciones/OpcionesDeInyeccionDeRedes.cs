@@ -176,7 +176,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
 
     #endregion
 
-    #region IConfiguracionDeInyeccion
+    #region IOpcionesConfigurables
 
     /// <summary>
     ///  Configuraciones.
