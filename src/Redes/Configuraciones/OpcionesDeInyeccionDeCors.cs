@@ -20,7 +20,7 @@ public class OpcionesDeInyeccionDeCors: IOpcionesDeInyeccion, IOpcionesConfigura
         #region Métodos
 
         /// <summary>
-        ///  Configura los servidios indicados.
+        ///  Configura los servicios indicados.
         /// </summary>
         /// <param name="p_servicios">
         ///  Servicios que se desean configurar.
@@ -48,7 +48,7 @@ public class OpcionesDeInyeccionDeCors: IOpcionesDeInyeccion, IOpcionesConfigura
         #region Métodos
 
         /// <summary>
-        ///  Configura los servidios indicados.
+        ///  Configura los servicios indicados.
         /// </summary>
         /// <param name="p_servicios">
         ///  Servicios que se desean configurar.
@@ -89,7 +89,7 @@ public class OpcionesDeInyeccionDeCors: IOpcionesDeInyeccion, IOpcionesConfigura
 
         #endregion
 
-        #region Contructor
+        #region Constructor
 
         /// <summary>
         ///  Inicializa configurando CORS.
@@ -107,7 +107,7 @@ public class OpcionesDeInyeccionDeCors: IOpcionesDeInyeccion, IOpcionesConfigura
         #region Métodos
 
         /// <summary>
-        ///  Configura los servidios indicados.
+        ///  Configura los servicios indicados.
         /// </summary>
         /// <param name="p_servicios">
         ///  Servicios que se desean configurar.

@@ -22,7 +22,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
         #region Métodos
 
         /// <summary>
-        ///  Configura los servidios indicados.
+        ///  Configura los servicios indicados.
         /// </summary>
         /// <param name="p_servicios">
         ///  Servicios que se desean configurar.
@@ -58,7 +58,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
 
         #endregion
 
-        #region Contructor
+        #region Constructor
 
         /// <summary>
         ///  Inicializa la creación del cliente.
@@ -86,7 +86,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
         #region Métodos
 
         /// <summary>
-        ///  Configura los servidies indicados.
+        ///  Configura los servicios indicados.
         /// </summary>
         /// <param name="p_servicios">
         ///  Servicios que se desean configurar.
@@ -115,7 +115,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
     #region Configuración de peticiones web
 
     /// <summary>
-    ///  Configuración de la inyección de dependencias para un servidios de peticiones web.
+    ///  Configuración de la inyección de dependencias para un servicio de peticiones web.
     /// </summary>
     private class ConfiguracionPeticionesWeb: IConfiguracion
     {
@@ -133,7 +133,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
 
         #endregion
 
-        #region Contructor
+        #region Constructor
 
         /// <summary>
         ///  Inicializa la creación del cliente.
@@ -148,7 +148,7 @@ public class OpcionesDeInyeccionDeRedes: IOpcionesDeInyeccion, IOpcionesConfigur
         #region Métodos
 
         /// <summary>
-        ///  Configura los servidios indicados.
+        ///  Configura los servicios indicados.
         /// </summary>
         /// <param name="p_servicios">
         ///  Servicios que se desean configurar.
