@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 
-using Dalrazo.Inyecciones.Configuraciones;
 using Dalrazo.Redes.Configuraciones;
 
 namespace Dalrazo.Inyecciones.Configuraciones;

@@ -1,7 +1,5 @@
 using System.Net.Http;
 
-using Dalrazo.Redes.Servicios;
-
 namespace Dalrazo.Redes.Servicios;
 
 /// <summary>

@@ -4,8 +4,6 @@ using System.Text.Json;
 
 using Microsoft.Net.Http.Headers;
 
-using Dalrazo.Redes.Servicios;
-
 using static System.Net.Mime.MediaTypeNames;
 
 namespace Dalrazo.Redes.Servicios;
